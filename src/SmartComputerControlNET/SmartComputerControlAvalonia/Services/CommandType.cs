@@ -1,0 +1,3 @@
+namespace SmartComputerControlAvalonia.Services;
+
+public enum CommandType { Shutdown, Restart, Sleep, Lock, Mute, Volume }
