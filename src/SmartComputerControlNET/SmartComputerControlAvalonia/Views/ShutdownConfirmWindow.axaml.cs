@@ -35,7 +35,7 @@ namespace SmartComputerControlAvalonia.Views
             // Testo dinamico basato sul tipo di comando
             _actionName = cmd?.DisplayName ?? "Spegnimento";
             bool isRestart = cmd?.Type == CommandType.Restart;
-            string verbPattern = isRestart ? "riavvio" : "spegnimento";
+            string actionNoun = isRestart ? "riavvio" : "spegnimento";
 
             Title = _actionName + " in arrivo";
 
@@ -43,10 +43,10 @@ namespace SmartComputerControlAvalonia.Views
             if (headerTitle != null) headerTitle.Text = _actionName;
 
             var headerSubtitle = this.FindControl<TextBlock>("HeaderSubtitle");
-            if (headerSubtitle != null) headerSubtitle.Text = $"Comando di {verbPattern} remoto ricevuto";
+            if (headerSubtitle != null) headerSubtitle.Text = $"Comando di {actionNoun} remoto ricevuto";
 
             var hintText = this.FindControl<TextBlock>("HintText");
-            if (hintText != null) hintText.Text = $"Premi Annulla per impedire il {verbPattern}";
+            if (hintText != null) hintText.Text = $"Premi Annulla per impedire il {actionNoun}";
 
             var shutdownNowBtn = this.FindControl<Button>("ShutdownNowButton");
             if (shutdownNowBtn != null)
