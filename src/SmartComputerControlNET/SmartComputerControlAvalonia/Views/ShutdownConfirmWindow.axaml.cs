@@ -39,18 +39,13 @@ namespace SmartComputerControlAvalonia.Views
 
             Title = _actionName + " in arrivo";
 
-            var headerTitle = this.FindControl<TextBlock>("HeaderTitle");
-            if (headerTitle != null) headerTitle.Text = _actionName;
+            HeaderTitle.Text = _actionName;
 
-            var headerSubtitle = this.FindControl<TextBlock>("HeaderSubtitle");
-            if (headerSubtitle != null) headerSubtitle.Text = $"Comando di {actionNoun} remoto ricevuto";
+            HeaderSubtitle.Text = $"Comando di {actionNoun} remoto ricevuto";
 
-            var hintText = this.FindControl<TextBlock>("HintText");
-            if (hintText != null) hintText.Text = $"Premi Annulla per impedire il {actionNoun}";
+            HintText.Text = $"Premi Annulla per impedire il {actionNoun}";
 
-            var shutdownNowBtn = this.FindControl<Button>("ShutdownNowButton");
-            if (shutdownNowBtn != null)
-                shutdownNowBtn.Content = isRestart ? "Riavvia subito" : "Spegni subito";
+            ShutdownNowButton.Content = isRestart ? "Riavvia subito" : "Spegni subito";
 
             CountdownBar.Maximum = _totalSeconds;
             CountdownBar.Value = _secondsLeft;
