@@ -24,14 +24,14 @@ public class TestApp
     // Impostazioni in una cartella temporanea; stubs/bin al posto dei comandi veri
     public static AppBuilder BuildAvaloniaApp()
     {
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", JobTests.NewFolder());
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", SmartComputerControlTests.NewFolder());
         var stubs = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../../stubs/bin"));
         Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         return AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
     }
 }
 
-public class JobTests
+public class SmartComputerControlTests
 {
     private static string ConfigHome => Environment.GetEnvironmentVariable("XDG_CONFIG_HOME")!;
 
